@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.ootii.Utilities;
 
 /////////////////////////////////////////////////
 // Controls the flow of one race:
@@ -204,7 +203,7 @@ public class RaceState : MonoBehaviour
             carsCPU = new GameObject[0];
         }
 
-        if (Blackboard.Instance.raceConfig.gameMode == Blackboard.GameMode.Career)
+        if (Blackboard.Instance.raceConfig.gameMode == Blackboard.GameMode.Championship)
         {
             userIdx = carsCPU.Length;
         }
@@ -338,7 +337,7 @@ public class RaceState : MonoBehaviour
                 if (!_careerSettings.ignoreCareerSettings)
                 {
                     // Career tutorial info
-                    if (Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState != SaveGame.TutorialInfo.MaintutorialState.NewStart)
+                    if (Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState != SaveGame.TutorialInfo.MaintutorialState.NOT_STARTED)
                     {
                         if (_careerSettings.tierItem == TierNode.ItemType.Boss)
                         {
@@ -620,7 +619,7 @@ public class RaceState : MonoBehaviour
                 ghostRecorder.paused = true;
             }
 
-            if (Blackboard.Instance.raceConfig.gameMode == Blackboard.GameMode.Career)
+            if (Blackboard.Instance.raceConfig.gameMode == Blackboard.GameMode.Championship)
             {
                 // Rewards and the end state trigger only for the car the display follows, which is
                 // the player. CPUs finishing only get ranked.

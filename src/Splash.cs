@@ -20,7 +20,7 @@ public class Splash : MonoBehaviour {
     	Blackboard bb = Blackboard.Instance;
     	bb.gameObject.SetActive (true);
     	AdsManager.Initialize ();
-		if(bb.saveGame.tutorialInfo.mainTutorialState == TutorialState.NOT_FINISHED)
+		if(bb.saveGame.tutorialInfo.mainTutorialState == SaveGame.TutorialInfo.MaintutorialState.NOT_STARTED)
 		{
 			GameAnalytics.NewDesignEvent("Tutorial:1:StartLoading_1");
 		}
@@ -218,7 +218,7 @@ public class Splash : MonoBehaviour {
         fader.Fade(Fader.FadeType.FadeIn, 1.0f);
         fader.onFadeFinish += (Fader.FadeType fType) => 
         {
-            if (Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState == TutorialState.NOT_FINISHED)
+            if (Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState == SaveGame.TutorialInfo.MaintutorialState.NOT_STARTED)
             {
                 // The tutorial always runs a fixed race: circuit 4, 8 laps and a single car.
                 Blackboard.Instance.raceConfig.circuitIdx = 4;

@@ -122,7 +122,7 @@ public class StateCareer : MainMenuState
         }
         var playerSettings = TRN2Utils.GetCarSpecs(currentRaceCategory);
         Blackboard.RaceConfig.CPUSettings cpu;
-        if (BuildManager.Instance.GetTypeBuild() == BuildManager.TYPE_BUILD.OnDemand)
+        if (BuildManager.Instance.GetTypeBuild() == TypeBuild.OnDemand)
         {
             // On OnDemand builds the popup compares against quartered stiffness, consistent with
             // SetWarnings.
@@ -182,7 +182,7 @@ public class StateCareer : MainMenuState
         bool smallerThan;
         // OnDemand builds quarter the CPU stiffness for both the overall check and the handling
         // warning.
-        if (BuildManager.Instance.GetTypeBuild() == BuildManager.TYPE_BUILD.OnDemand)
+        if (BuildManager.Instance.GetTypeBuild() == TypeBuild.OnDemand)
         {
             stiffness = cpuWarningSettings.stiffness / 4f;
             smallerThan = cpuWarningSettings.LessEqual(_player, stiffness);
@@ -202,7 +202,7 @@ public class StateCareer : MainMenuState
         {
             warningSpeed.SetActive(_player.speed < cpuWarningSettings.speed && !Mathf.Approximately(_player.speed, cpuWarningSettings.speed));
             warningAcceleration.SetActive(_player.accel < cpuWarningSettings.accel && !Mathf.Approximately(_player.accel, cpuWarningSettings.accel));
-            if (BuildManager.Instance.GetTypeBuild() == BuildManager.TYPE_BUILD.OnDemand)
+            if (BuildManager.Instance.GetTypeBuild() == TypeBuild.OnDemand)
             {
                 warningHandling.SetActive(_player.stiffness < stiffness && !Mathf.Approximately(_player.stiffness, stiffness));
             }
@@ -437,7 +437,7 @@ public class StateCareer : MainMenuState
                         // On OnDemand builds the comparison uses the stored warning settings with
                         // stiffness quartered, matching what SetWarnings showed. Other builds
                         // compare against the race actually configured.
-                        if (BuildManager.Instance.GetTypeBuild() == BuildManager.TYPE_BUILD.OnDemand)
+                        if (BuildManager.Instance.GetTypeBuild() == TypeBuild.OnDemand)
                         {
                             smallerThan = cpuWarningSettings.LessEqual(playerSettings, cpuWarningSettings.stiffness / 4f);
                         }
@@ -511,7 +511,7 @@ public class StateCareer : MainMenuState
                             skipHardRaceWarning = false;
                         }
                         var smallerThan = false;
-                        if (BuildManager.Instance.GetTypeBuild() == BuildManager.TYPE_BUILD.OnDemand)
+                        if (BuildManager.Instance.GetTypeBuild() == TypeBuild.OnDemand)
                         {
                             smallerThan = cpuWarningSettings.LessEqual(playerSettings, cpuWarningSettings.stiffness / 4f);
                         }

@@ -1,0 +1,102 @@
+// The host: it plays Unity's part. It builds the scene asked for (and each scene the game loads
+// next), runs the frame loop, and turns typed lines on stdin into the player's input.
+using System;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static void Main(string[] _args)
+    {
+        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        Scenes.gameMode = _args.Length > 1 ? (Blackboard.GameMode)Enum.Parse(typeof(Blackboard.GameMode), _args[1]) : (Blackboard.GameMode?)null;
+        Engine.sceneBuilder = Scenes.Build;
+        SceneManager.LoadScene(_args.Length > 0 ? _args[0] : "splash");
+        Engine.Frame();
+        string _line;
+        while ((_line = Console.ReadLine()) != null)
+        {
+            Run(_line.Trim());
+        }
+    }
+
+    public static void Run(string _line)
+    {
+        string[] _words = _line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (_words.Length == 0 || _words[0].StartsWith("#"))
+        {
+            return;
+        }
+        switch (_words[0])
+        {
+            case "frames":
+                Engine.Frames(int.Parse(_words[1]));
+                break;
+            case "seconds":
+                Engine.Frames((int)(float.Parse(_words[1]) * 30));
+                break;
+            case "wait":
+                // Lets the frame loop run in real time, for answers from a server.
+                for (int i = 0; i < int.Parse(_words[1]) * 30; i++)
+                {
+                    Engine.Frame();
+                    Thread.Sleep(33);
+                }
+                break;
+            case "tap":
+                Tap(_line.Substring(4).Trim());
+                break;
+            case "key":
+                Input.SetAxis("Horizontal", _words[1] == "left" ? -1 : _words[1] == "right" ? 1 : 0);
+                break;
+            case "move":
+                Find(_words[1]).transform.position = new Vector3(float.Parse(_words[2]), float.Parse(_words[3]), float.Parse(_words[4]));
+                break;
+            case "save":
+                Console.WriteLine(JsonFx.Json.JsonWriter.Serialize(Blackboard.Instance.saveGame));
+                break;
+            case "texts":
+                foreach (BravoText _text in UnityEngine.Object.FindObjectsOfType(typeof(BravoText)))
+                {
+                    Console.WriteLine("Text " + _text.name + ": " + _text.GetText());
+                }
+                break;
+            default:
+                Console.WriteLine("Unknown command: " + _line);
+                break;
+        }
+    }
+
+    public static GameObject Find(string _name)
+    {
+        foreach (GameObject _go in Engine.All())
+        {
+            if (_go.name == _name && _go.activeInHierarchy)
+            {
+                return _go;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Touches the newest active button of that name, so a popup's button wins over older ones.
+    /// </summary>
+    public static void Tap(string _name)
+    {
+        GameObject[] _all = Engine.All();
+        for (int i = _all.Length - 1; i >= 0; i--)
+        {
+            BoundingBoxButton _button = _all[i].GetComponent<BoundingBoxButton>();
+            if (_all[i].name == _name && _all[i].activeInHierarchy && _button != null)
+            {
+                Console.WriteLine("Tap: " + _name + (_button.touchEnabled ? string.Empty : " (blocked)"));
+                _button.Touch();
+                return;
+            }
+        }
+        Console.WriteLine("No button " + _name);
+    }
+}

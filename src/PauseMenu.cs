@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The pause menu; its closing animation raises onPauseAnimFinished.
+/// </summary>
+public class PauseMenu : MonoBehaviour
+{
+    public event Action onPauseAnimFinished;
+    public BoundingBoxButton resumeButton;
+    public BoundingBoxButton exitButton;
+    public BoundingBoxButton retryButton;
+    public ToggleBoundingboxButton toggleControlButton;
+    public ToggleBoundingboxButton toggleWheelPosition;
+    public ToggleBoundingboxButton toggleWheelSize;
+    public ToggleBoundingboxButton toggleLanguageButton;
+    public Component fxVolumeSlider;
+    public Component musicVolumeSlider;
+
+    public void PlayPauseAnimIn()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public void PlayPauseAnimOut()
+    {
+        gameObject.SetActive(false);
+        if (onPauseAnimFinished != null)
+        {
+            onPauseAnimFinished();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A list of parts to buy and equip: tapping an item selects it, buy pays its first level in money,
+/// buy2 in money2, equip puts it on the car.
+/// </summary>
+[Serializable]
+public class StateWorkshopParts : MainMenuState
+{
+    public class Item
+    {
+        public Blackboard.ScenarioType scenario;
+        public string area;
+        public int partIdx;
+
+        public Item(Blackboard.ScenarioType _scenario, string _area, int _partIdx)
+        {
+            scenario = _scenario;
+            area = _area;
+            partIdx = _partIdx;
+        }
+    }
+
+    public BoundingBoxButton buyButton;
+    public BoundingBoxButton buy2Button;
+    public BoundingBoxButton equipButton;
+    public List<Item> items = new List<Item>();
+    public int selected;
+
+    public void Set(List<Item> _items)
+    {
+        items = _items;
+        selected = 0;
+    }
+
+    public override void OnBackClicked(BoundingBoxButton _button)
+    {
+        ChangeState(owner.stateWorkshop);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TutorialFingerGuide : MonoBehaviour
+{
+    public enum Direction
+    {
+        Left,
+        Right
+    }
+}
