@@ -1,20 +1,19 @@
 // Stand-in for JsonFx's JsonFx.Json.JsonReader: System.Text.Json with fields; null/default when the text does not parse.
 using System.Text.Json;
 
-namespace JsonFx.Json
+namespace JsonFx.Json;
+
+public class JsonReader
 {
-    public class JsonReader
+    public static T Deserialize<T>(string value)
     {
-        public static T Deserialize<T>(string value)
+        try
         {
-            try
-            {
-                return JsonSerializer.Deserialize<T>(value, JsonWriter.options);
-            }
-            catch (System.Exception)
-            {
-                return default;
-            }
+            return JsonSerializer.Deserialize<T>(value, JsonWriter.options);
+        }
+        catch (System.Exception)
+        {
+            return default;
         }
     }
 }

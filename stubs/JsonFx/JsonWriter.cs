@@ -2,18 +2,17 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
-namespace JsonFx.Json
-{
-    public class JsonWriter
-    {
-        internal static readonly JsonSerializerOptions options = new JsonSerializerOptions
-        {
-            IncludeFields = true,
-            WriteIndented = true,
-            IgnoreReadOnlyProperties = true,
-            NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
-        };
+namespace JsonFx.Json;
 
-        public static string Serialize(object value) => JsonSerializer.Serialize(value, value?.GetType() ?? typeof(object), options);
-    }
+public class JsonWriter
+{
+    internal static readonly JsonSerializerOptions options = new JsonSerializerOptions
+    {
+        IncludeFields = true,
+        WriteIndented = true,
+        IgnoreReadOnlyProperties = true,
+        NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
+    };
+
+    public static string Serialize(object value) => JsonSerializer.Serialize(value, value?.GetType() ?? typeof(object), options);
 }

@@ -3,35 +3,34 @@ using System;
 using System.IO;
 using UnityEngine.SceneManagement;
 
-namespace UnityEngine
-{
-    public static class Application
-    {
-        public static bool isPlaying => true;
-        public static string loadedLevelName => SceneManager.GetActiveScene().name;
+namespace UnityEngine;
 
-        public static string persistentDataPath
+public static class Application
+{
+    public static bool isPlaying => true;
+    public static string loadedLevelName => SceneManager.GetActiveScene().name;
+
+    public static string persistentDataPath
+    {
+        get
         {
-            get
-            {
-                var p = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-                if (string.IsNullOrEmpty(p)) p = Path.Combine(Path.GetTempPath(), "game_data");
-                Directory.CreateDirectory(p);
-                return p;
-            }
+            var p = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+            if (string.IsNullOrEmpty(p)) p = Path.Combine(Path.GetTempPath(), "game_data");
+            Directory.CreateDirectory(p);
+            return p;
         }
     }
+}
 
-    public static class Screen
-    {
-        public static int width => 1280;
-        public static int height => 720;
-    }
+public static class Screen
+{
+    public static int width => 1280;
+    public static int height => 720;
+}
 
-    public static class QualitySettings
-    {
-        public static int level = 1;
+public static class QualitySettings
+{
+    public static int level = 1;
 
-        public static int GetQualityLevel() => level;
-    }
+    public static int GetQualityLevel() => level;
 }

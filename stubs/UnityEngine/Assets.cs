@@ -1,45 +1,48 @@
 // Stand-in for Unity's UnityEngine TextAsset, ScriptableObject, AnimationCurve and inspector attributes (no engine here).
 using System;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public class TextAsset : Object
 {
-    public class TextAsset : Object
-    {
-        public string text;
-    }
+    public string text { get; set; }
+}
 
-    public class ScriptableObject : Object
+public class ScriptableObject : Object
+{
+}
+
+[Serializable]
+public class AnimationCurve
+{
+}
+
+public class HideInInspector : Attribute
+{
+}
+
+public class SerializeField : Attribute
+{
+}
+
+public class HeaderAttribute : Attribute
+{
+    public HeaderAttribute(string header)
     {
     }
+}
 
-    [Serializable]
-    public class AnimationCurve
+public class RangeAttribute : Attribute
+{
+    public RangeAttribute(float min, float max)
     {
     }
+}
 
-    public class HideInInspector : Attribute
-    {
-    }
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public class RequireComponent : Attribute
+{
+    public Type type;
 
-    public class SerializeField : Attribute
-    {
-    }
-
-    public class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-
-    public class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public Type type;
-
-        public RequireComponent(Type requiredComponent) => type = requiredComponent;
-    }
+    public RequireComponent(Type requiredComponent) => type = requiredComponent;
 }

@@ -2,29 +2,25 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public sealed class Coroutine
 {
-    public sealed class Coroutine
-    {
-        internal MonoBehaviour owner;
-        internal List<IEnumerator> stack = new List<IEnumerator>();
-        internal object wait;
-        internal float until;
-        internal int frame;
-        internal bool done;
-    }
+    internal MonoBehaviour owner;
+    internal List<IEnumerator> stack = new List<IEnumerator>();
+    internal object wait;
+    internal float until;
+    internal int frame;
+    internal bool done;
+}
 
-    public sealed class WaitForSeconds
-    {
-        internal float seconds;
+public sealed class WaitForSeconds
+{
+    internal float seconds;
 
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
+    public WaitForSeconds(float seconds) => this.seconds = seconds;
+}
 
-    public sealed class WaitForEndOfFrame
-    {
-    }
+public sealed class WaitForEndOfFrame
+{
 }

@@ -1,26 +1,16 @@
-// Stand-in for Unity's UI parts: UnityEngine.RectTransform, Canvas, CanvasRenderer and UnityEngine.UI.Image (no engine here, no drawing).
-namespace UnityEngine
+// Stand-in for Unity's UI parts UnityEngine.RectTransform, Canvas and CanvasRenderer (no engine here, no drawing).
+namespace UnityEngine;
+
+public sealed class RectTransform : Transform
 {
-    public sealed class RectTransform : Transform
-    {
-        public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
-    }
-
-    public sealed class Canvas : Behaviour
-    {
-    }
-
-    public sealed class CanvasRenderer : Component
-    {
-    }
+    public Vector2 anchoredPosition { get; set; }
+    public Vector2 sizeDelta { get; set; }
 }
 
-namespace UnityEngine.UI
+public sealed class Canvas : Behaviour
 {
-    public class Image : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public RectTransform rectTransform => transform as RectTransform;
-    }
+}
+
+public sealed class CanvasRenderer : Component
+{
 }

@@ -2,35 +2,28 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+[Serializable]
+public struct Vector2
 {
-    [Serializable]
-    public struct Vector2 : IEquatable<Vector2>
-    {
-        public float x, y;
+    public float x, y;
 
-        public Vector2(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-        }
+    public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
-        public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
-        public float magnitude => MathF.Sqrt(x * x + y * y);
+    public static Vector2 zero => new Vector2(0, 0);
+    public float magnitude => MathF.Sqrt(x * x + y * y);
 
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
+    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
-        public bool Equals(Vector2 o) => x.Equals(o.x) && y.Equals(o.y);
-        public override bool Equals(object o) => o is Vector2 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
-    }
+    public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
+    public override int GetHashCode() => HashCode.Combine(x, y);
+    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
 }

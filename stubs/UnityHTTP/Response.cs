@@ -1,12 +1,11 @@
 // Stand-in for UnityHTTP's HTTP.Response: status code and body.
 using System.Text;
 
-namespace HTTP
+namespace HTTP;
+
+public class Response
 {
-    public class Response
-    {
-        public int status;
-        public byte[] bytes;
-        public string Text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
-    }
+    public int status;
+    public byte[] bytes;
+    public string Text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
 }

@@ -8,11 +8,3 @@ public class exAtlas : ScriptableObject
 
     public int GetIndexByName(string _name) => Array.IndexOf(names, _name);
 }
-
-namespace ex2D
-{
-    // Only makes `using ex2D;` compile: ex2D 1.x types live in the global namespace.
-    public static class exNamespace
-    {
-    }
-}
