@@ -14,7 +14,8 @@ public static class Program
         Scenes.gameMode = _args.Length > 1 ? (Blackboard.GameMode)Enum.Parse(typeof(Blackboard.GameMode), _args[1]) : (Blackboard.GameMode?)null;
         Engine.sceneBuilder = Scenes.Build;
         SceneManager.LoadScene(_args.Length > 0 ? _args[0] : "splash");
-        Engine.Frame();
+        // The first frame builds the scene, the second starts it: a touch comes no sooner.
+        Engine.Frames(2);
         string _line;
         while ((_line = Console.ReadLine()) != null)
         {
@@ -54,8 +55,21 @@ public static class Program
             case "move":
                 Find(_words[1]).transform.position = new Vector3(float.Parse(_words[2]), float.Parse(_words[3]), float.Parse(_words[4]));
                 break;
+            case "click":
+            case "clickui":
+                Click(_words[0], new Vector3(float.Parse(_words[1]), float.Parse(_words[2]), 0));
+                break;
             case "save":
                 Console.WriteLine(JsonFx.Json.JsonWriter.Serialize(Blackboard.Instance.saveGame));
+                break;
+            case "sprites":
+                foreach (exSprite _sprite in UnityEngine.Object.FindObjectsOfType(typeof(exSprite)))
+                {
+                    Console.WriteLine("Sprite " + _sprite.name + ": " + _sprite.spriteName);
+                }
+                break;
+            case "config":
+                Console.WriteLine(JsonFx.Json.JsonWriter.Serialize(Blackboard.Instance.raceConfig));
                 break;
             case "texts":
                 foreach (BravoText _text in UnityEngine.Object.FindObjectsOfType(typeof(BravoText)))
@@ -79,6 +93,30 @@ public static class Program
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// Clicks the screen there for the scene's PointConverter and prints where its markers show.
+    /// </summary>
+    public static void Click(string _command, Vector3 _point)
+    {
+        Input.mousePosition = _point;
+        PointConverter _converter = UnityEngine.Object.FindObjectOfType<PointConverter>();
+        if (_command == "click")
+        {
+            _converter.ClickedPoint();
+        }
+        else
+        {
+            _converter.ClickedPointUICamera();
+        }
+        foreach (Transform _marker in _converter.parent)
+        {
+            if (_marker.name == _converter.pointer.instance.name && _marker.gameObject.activeSelf)
+            {
+                Console.WriteLine("Marker at " + (Vector2)_marker.position);
+            }
+        }
     }
 
     /// <summary>

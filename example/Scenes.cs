@@ -22,6 +22,10 @@ public static partial class Scenes
         {
             MainMenu();
         }
+        else if (_scene == "point_converter")
+        {
+            PointConverterScene();
+        }
         else
         {
             Race(_scene);
@@ -54,6 +58,24 @@ public static partial class Scenes
         _splash.fader = _go.AddComponent<Fader>();
         _splash.length = 2;
         _go.SetActive(true);
+    }
+
+    /// <summary>
+    /// The overlay prefab every tutorial instantiates.
+    /// </summary>
+    public static GameObject TutorialPrefab()
+    {
+        GameObject _go = Engine.Prefab(new GameObject("Tutorial"));
+        Tutorial _tutorial = _go.AddComponent<Tutorial>();
+        _tutorial.blocker = Add<BoxCollider>("Blocker", _go.transform);
+        _tutorial.tutorialUIControl = Add<BoxCollider>("TutorialUIControl", _go.transform).gameObject;
+        _tutorial.tutorialCamera = Add<Camera>("TutorialCamera", _go.transform);
+        _tutorial.marker = Add<RectangleMarker>("Marker", _go.transform);
+        _tutorial.marker.topLeft = Obj("TopLeft", _tutorial.marker.transform).transform;
+        _tutorial.marker.topRight = Obj("TopRight", _tutorial.marker.transform).transform;
+        _tutorial.marker.bottomLeft = Obj("BottomLeft", _tutorial.marker.transform).transform;
+        _tutorial.marker.bottomRight = Obj("BottomRight", _tutorial.marker.transform).transform;
+        return _go;
     }
 
     public static GameObject Obj(string _name, Transform _parent, bool _active = true)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -34,7 +35,7 @@ public class CharacterPopUp : TRN2PopUp
     public static void ShowCharacterSpecPopUp(Character _character, string _text, CharacterPopUpSpec.Spec _spec, Blackboard.RaceConfig.CPUSettings _player, Blackboard.RaceConfig.CPUSettings _cpu, OnPopUpDismissed _onImprove, OnPopUpDismissed _onClose)
     {
         float[] _values = { _player.speed, _player.accel, _player.stiffness, _cpu.speed, _cpu.accel, _cpu.stiffness };
-        Show<CharacterPopUpSpec>(_character + ": " + _text + Text(_spec.ToString().ToUpper()) + " " + _values[(int)_spec] + " / " + _values[(int)_spec + 3], Text("OPTION_IMPROVE"), _onImprove, Text("OPTION_CLOSE"), _onClose);
+        Show<CharacterPopUpSpec>(_character + ": " + _text + Text(_spec.ToString().ToUpper()) + " " + _values[(int)_spec].ToString("0.00", CultureInfo.InvariantCulture) + " / " + _values[(int)_spec + 3].ToString("0.00", CultureInfo.InvariantCulture), Text("OPTION_IMPROVE"), _onImprove, Text("OPTION_CLOSE"), _onClose);
     }
 
     public static void ShowFuelPopUp(GasMeter _gasMeter, OnPopUpDismissed _onDismissed, int _depth = 0)
@@ -53,6 +54,7 @@ public class CharacterPopUp : TRN2PopUp
     public static Component GetBossSprite(Blackboard.ScenarioType _category, int _tier)
     {
         exSprite _sprite = new GameObject("boss_" + _category + "_" + _tier).AddComponent<exSprite>();
+        _sprite.spriteName = _sprite.name;
         return _sprite;
     }
 }

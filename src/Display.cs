@@ -24,15 +24,21 @@ public class Display : MonoBehaviour
         raceCamera.target = _target;
     }
 
+    /// <summary>
+    /// The steering wheel is on screen only for touch control.
+    /// </summary>
     public void SetControl(SaveGame.GameConfig.ControlType _controlType)
     {
         controlType = _controlType;
+        hud.wheel.gameObject.SetActive(_controlType == SaveGame.GameConfig.ControlType.TOUCH);
     }
 
     public void SetWheel(SaveGame.GameConfig.WheelPosition _position, SaveGame.GameConfig.WheelSize _size)
     {
         wheelPosition = _position;
         wheelSize = _size;
+        hud.wheel.transform.localPosition = new Vector3(_position == SaveGame.GameConfig.WheelPosition.Left ? -1 : 1, -0.5f, 0);
+        hud.wheel.transform.localScale = Vector3.one * (_size == SaveGame.GameConfig.WheelSize.Big ? 1.5f : 1);
     }
 
     public CarMarker CreateCarMarker(Transform _target, string _label, Color _color)

@@ -23,6 +23,7 @@ public class Fader : MonoBehaviour
         type = _type;
         duration = _duration;
         time = 0;
+        Debug.Log("Fade: " + _type);
     }
 
     void Update()

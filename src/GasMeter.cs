@@ -13,9 +13,15 @@ public class GasMeter
         return units;
     }
 
+    /// <summary>
+    /// Takes one unit; an empty meter stays at 0.
+    /// </summary>
     public void Consume()
     {
-        units--;
+        if (units > 0)
+        {
+            units--;
+        }
     }
 
     public void FillOneUnit()

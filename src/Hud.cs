@@ -1,13 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// The race HUD: time, place, laps, the pause and reset buttons and the steering wheel.
+/// The race HUD: the time (its text is the TimePivot_anchor's), the place and laps anchors, the
+/// pause and reset buttons and the steering wheel.
 /// </summary>
 public class Hud : MonoBehaviour
 {
     public BoundingBoxButton pauseButton;
     public BoundingBoxButton resetButton;
     public Component wheel;
+    public BravoText timeText;
     public float time;
 
     public void Show()
@@ -23,5 +25,6 @@ public class Hud : MonoBehaviour
     public void SetTime(float _raceTime)
     {
         time = _raceTime;
+        timeText.SetText(((int)_raceTime / 60) + ":" + (_raceTime % 60).ToString("00.00"));
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays the music; there is no audio here, so it only remembers the clip.
+/// Plays the music; there is no audio here, so it tells which clip plays and remembers it.
 /// </summary>
 public class MusicManager
 {
@@ -19,5 +19,6 @@ public class MusicManager
     public void Play(AudioClip _clip)
     {
         playing = _clip;
+        Debug.Log("Music: " + _clip.name);
     }
 }

@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The pause menu; its closing animation raises onPauseAnimFinished.
+/// The pause menu. There is no animation to play here: the closing one ends at once and raises
+/// onPauseAnimFinished.
 /// </summary>
 public class PauseMenu : MonoBehaviour
 {

@@ -46,7 +46,6 @@ public class RaceState : MonoBehaviour
     public StateResetCar stateResetCar;
     public StateDebugMenu stateDebugMenu;
 
-    private static bool _replay = false;
     private static string _currentCircuitName = string.Empty;
 
     private Circuit circuit;
@@ -644,7 +643,7 @@ public class RaceState : MonoBehaviour
                                             money2 = _tier.tierRaces[(int)scenarioType].ladderRaces.races[_careerSettings.raceIdx].reward2;
 
                                             //Analytics
-                                            _replay = true;
+                                            Blackboard.Instance.saveGame.replay = true;
                                             // currentRaceVal below lastRaceVal is treated as
                                             // replaying an already-passed race. That choice
                                             // decides between the replay and first-time analytics
@@ -1458,7 +1457,7 @@ public class RaceState : MonoBehaviour
         public override void Enter()
         {
             // The replay flag is cleared at every countdown.
-            _replay = false;
+            Blackboard.Instance.saveGame.replay = false;
             owner.display.countdown.gameObject.SetActive(true);
 
             //Analytics

@@ -20,11 +20,15 @@ public class Rankings : MonoBehaviour
 
     public void StartMessageEndAnimation(int _place, Transform _target, int _money, int _money2, bool _showMoney)
     {
-        StartMessageEndAnimation(LocalizationManager.getInstance().GetText("PLACE_" + _place), _target, _money, _money2, _showMoney);
+        StartMessageEndAnimation("PLACE_" + _place, _target, _money, _money2, _showMoney);
     }
 
+    /// <summary>
+    /// Shows the panel with the message (a text key or a text) and, when asked, the money won.
+    /// </summary>
     public void StartMessageEndAnimation(string _message, Transform _target, int _money, int _money2, bool _showMoney)
     {
+        gameObject.SetActive(true);
         Debug.Log("Results: " + LocalizationManager.getInstance().GetText(_message) + (_showMoney ? " money " + _money + " money2 " + _money2 : string.Empty));
     }
 }

@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// A car that accelerates towards its top speed and turns as it is steered.
+/// A car that accelerates towards its top speed and turns as it is steered, moving its Rigidbody
+/// by setting its velocity. It stands still while the Rigidbody is kinematic.
 /// </summary>
 public class SimpleCar : Vehicle, IVehicle
 {
     public AudioClip squidSound;
-    public float topSpeed;
-    public float acceleration;
-    public float turnRate;
+    public float topSpeed = 20;
+    public float acceleration = 10;
+    public float turnRate = 90;
     public float throttle;
     public float steer;
     public float handicap = 1;
@@ -29,5 +30,17 @@ public class SimpleCar : Vehicle, IVehicle
     public void SetHandicap(float _factor)
     {
         handicap = _factor;
+    }
+
+    void Update()
+    {
+        Rigidbody _body = GetComponent<Rigidbody>();
+        if (_body.isKinematic)
+        {
+            return;
+        }
+        transform.rotation = Quaternion.AngleAxis(steer * turnRate * Time.deltaTime, Vector3.up) * transform.rotation;
+        float _speed = Mathf.MoveTowards(_body.velocity.magnitude, topSpeed * handicap * throttle, acceleration * Time.deltaTime);
+        _body.velocity = transform.forward * _speed;
     }
 }

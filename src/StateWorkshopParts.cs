@@ -26,8 +26,19 @@ public class StateWorkshopParts : MainMenuState
     public BoundingBoxButton buyButton;
     public BoundingBoxButton buy2Button;
     public BoundingBoxButton equipButton;
+    public BravoText partText;
     public List<Item> items = new List<Item>();
     public int selected;
+
+    /// <summary>
+    /// Shows the selected item: its area and which of the area's parts it is, as "ENGINE 2/10".
+    /// </summary>
+    public override void Enter()
+    {
+        base.Enter();
+        Item _item = items[selected];
+        partText.SetText(LocalizationManager.getInstance().GetText(_item.area.ToUpper()) + " " + (_item.partIdx + 1) + "/" + Blackboard.Instance.vehicleSpecs.GetSize(_item.scenario, _item.area));
+    }
 
     public void Set(List<Item> _items)
     {

@@ -55,10 +55,41 @@ public static class TRN2Utils
         return _specs;
     }
 
+    /// <summary>
+    /// The area and index of the part, next after a selected one, that adds most to the car's specs
+    /// (speed + accel + stiffness), the first such area on a tie. With every area at its last part, the
+    /// first area's selected part.
+    /// </summary>
     public static void GetBestNextPiece(Blackboard.ScenarioType _category, out string _area, out int _partIdx)
     {
-        _area = "engine";
+        Dictionary<string, int> _parts = Blackboard.Instance.saveGame.selectedPart.GetParts(_category);
+        _area = null;
         _partIdx = 0;
+        float _bestGain = 0;
+        foreach (KeyValuePair<string, VehicleSpecs.PartSpec[]> _specs in Blackboard.Instance.vehicleSpecs.categories[(int)_category])
+        {
+            int _current = _parts.GetValueOrDefault(_specs.Key);
+            if (_area == null)
+            {
+                _area = _specs.Key;
+                _partIdx = _current;
+            }
+            if (_current + 1 < _specs.Value.Length)
+            {
+                float _gain = SpecSum(_specs.Value[_current + 1]) - SpecSum(_specs.Value[_current]);
+                if (_gain > _bestGain && !Mathf.Approximately(_gain, _bestGain))
+                {
+                    _bestGain = _gain;
+                    _area = _specs.Key;
+                    _partIdx = _current + 1;
+                }
+            }
+        }
+    }
+
+    private static float SpecSum(VehicleSpecs.PartSpec _part)
+    {
+        return _part.speed + _part.accel + _part.stiffness;
     }
 
     public static void ChangeLayerRecursively(GameObject _go, int _layer)
@@ -69,13 +100,39 @@ public static class TRN2Utils
         }
     }
 
+    /// <summary>
+    /// A random stage of a random category: sets the race's circuit and loads its scene.
+    /// </summary>
     public static void LoadRandomCircuit()
     {
+        StageDef[][] _stages = Blackboard.Instance.stagesDef2.stages;
+        Blackboard.ScenarioType _category = (Blackboard.ScenarioType)UnityEngine.Random.Range(0, _stages.Length);
+        StageDef _stage = Blackboard.Instance.stagesDef2.GetStage(_category, UnityEngine.Random.Range(0, _stages[(int)_category].Length));
+        Blackboard.Instance.raceConfig.circuitIdx = _stage.circuitIndex;
+        SceneLoader.LoadScene(_stage.scene);
     }
 
+    /// <summary>
+    /// The boss's car: every area at the same part index, the lowest that matches the last boss of
+    /// that tier and category on every spec (or the last part of each area).
+    /// </summary>
     public static Dictionary<string, int> GetBossCar(int _tier, Blackboard.ScenarioType _category)
     {
-        return new Dictionary<string, int>();
+        CareerDef.BossRace[] _bosses = Blackboard.Instance.careerDef.tier[_tier].tierRaces[(int)_category].bossRaces.races;
+        Dictionary<string, int> _car = new Dictionary<string, int>();
+        for (int _level = 0; ; _level++)
+        {
+            bool _last = true;
+            foreach (KeyValuePair<string, VehicleSpecs.PartSpec[]> _specs in Blackboard.Instance.vehicleSpecs.categories[(int)_category])
+            {
+                _car[_specs.Key] = Mathf.Min(_level, _specs.Value.Length - 1);
+                _last &= _level >= _specs.Value.Length - 1;
+            }
+            if (_last || _bosses[_bosses.Length - 1].cpuSettings.LessEqual(GetCarSpecs(_category, _car)))
+            {
+                return _car;
+            }
+        }
     }
 
     public static GameObject CreateCar(Blackboard.ScenarioType _scenario, int _chassis, int _decal, int _color)
@@ -93,9 +150,12 @@ public static class TRN2Utils
         return CreateCar(_scenario, Blackboard.Instance.saveGame.selectedPart.GetParts(_scenario), false);
     }
 
+    /// <summary>
+    /// Turns 0..1 specs into the car's top speed (m/s), acceleration (m/s2) and turn rate (deg/s).
+    /// </summary>
     public static void SetupCar(IVehicle _vehicle, Blackboard.ScenarioType _scenario, float _speed, float _accel, float _stiffness)
     {
-        _vehicle.Setup(_speed, _accel, _stiffness);
+        _vehicle.Setup(10 + 30 * _speed, 4 + 16 * _accel, 40 + 120 * _stiffness);
     }
 
     public static void DisableComponent<T>(GameObject _go) where T : Behaviour

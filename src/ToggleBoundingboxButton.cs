@@ -8,12 +8,17 @@ using UnityEngine;
 public class ToggleBoundingboxButton : MonoBehaviour
 {
     public event Action<ToggleBoundingboxButton, int, GameObject> onTouch;
-    public string configField;
+    public string configField = string.Empty;
     public int numOptions = 2;
     public int idx;
 
     void Start()
     {
+        System.Reflection.FieldInfo _field = typeof(SaveGame.GameConfig).GetField(configField);
+        if (_field != null)
+        {
+            idx = Convert.ToInt32(_field.GetValue(Blackboard.Instance.saveGame.gameConfig));
+        }
         GetComponent<BoundingBoxButton>().onTouch += (BoundingBoxButton _button) =>
         {
             Set((idx + 1) % numOptions);

@@ -11,8 +11,18 @@ public class Tutorial : MonoBehaviour
     public Camera tutorialCamera;
     public RectangleMarker marker;
 
+    /// <summary>
+    /// Frames the object on screen (a box around it), or clears the frame with nulls.
+    /// </summary>
     public void SetTarget(Camera _camera, Component _target, GameObject _object)
     {
+        marker.gameObject.SetActive(_object != null);
+        if (_object != null)
+        {
+            Collider _collider = _object.GetComponent<Collider>();
+            marker.SetBounds(_collider != null ? _collider.bounds : new Bounds(_object.transform.position, Vector3.one));
+            Debug.Log("Tutorial: pointing at " + _object.name);
+        }
     }
 
     public static void Enable(Transform _root)

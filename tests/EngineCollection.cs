@@ -15,6 +15,7 @@ public class EngineCollection
         UnityEngine.Engine.sceneBuilder = Scenes.Build;
         GameAnalyticsSDK.GameAnalytics.events.Clear();
         Scenes.gameMode = null;
+        MenuState2.jumpToMap = false;
         string _path = Path.Combine(Path.GetTempPath(), "game_test_" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(_path);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", _path);

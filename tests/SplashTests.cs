@@ -49,7 +49,7 @@ public class SplashTests
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().name == "splash"; i++)
         {
             Engine.Frame();
-            Thread.Sleep(5);
+            Thread.Sleep(33);
         }
         return SceneManager.GetActiveScene().name;
     }

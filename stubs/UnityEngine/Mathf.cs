@@ -17,6 +17,7 @@ public static class Mathf
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float Floor(float f) => MathF.Floor(f);
     public static int FloorToInt(float f) => (int)MathF.Floor(f);
+    public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
     public static int RoundToInt(float f) => (int)MathF.Round(f);
     public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static int Max(int a, int b) => Math.Max(a, b);
