@@ -131,7 +131,14 @@ public static class Program
             if (_all[i].name == _name && _all[i].activeInHierarchy && _button != null)
             {
                 Console.WriteLine("Tap: " + _name + (_button.touchEnabled ? string.Empty : " (blocked)"));
-                _button.Touch();
+                try
+                {
+                    _button.Touch();
+                }
+                catch (Exception _e)
+                {
+                    Debug.LogError(_e.GetType().Name + ": " + _e.Message);
+                }
                 return;
             }
         }
