@@ -19,18 +19,27 @@ public static partial class Scenes
         _menu.backButton = Button("Back", _topBar.transform);
         _menu.barBottom = Add<BarBottom>("BarBottom", _root.transform);
         _menu.bottomBar = Add<MenuBottomBar>("BottomBar", _root.transform);
-        _menu.bottomBar.pivot = Obj("Pivot", _menu.bottomBar.transform).transform;
-        Button("career", _menu.bottomBar.pivot);
-        Button("workshop", _menu.bottomBar.pivot);
+        // The bar's groups of options under its pivot: the main menu's, the workshop's part areas
+        // (of the build's category) and looks, the parts list.
+        Transform _pivot = _menu.bottomBar.pivot = Obj("Pivot", _menu.bottomBar.transform).transform;
+        _menu.stateMainMenu = new StateMainMenu { options = Obj("MainMenuOptions", _pivot).transform };
+        Button("career", _menu.stateMainMenu.options);
+        Button("workshop", _menu.stateMainMenu.options);
         _menu.cameraManager = Add<CameraManager>("CameraManager", _root.transform);
         _menu.menuCamera = Add<Camera>("MenuCamera", _root.transform).gameObject;
         _menu.changeTierSound = new AudioClip { name = "change_tier" };
 
-        _menu.stateMainMenu = new StateMainMenu();
         _menu.stateAssynchMultiplayer = new StateAssynchMultiplayer();
         Transform _workshop = Obj("Workshop", _root.transform).transform;
-        _menu.stateWorkshop = new StateWorkshop { nextCar = Button("NextCar", _workshop), previousCar = Button("PreviousCar", _workshop), screenshotButton = Button("Screenshot", _workshop) };
-        _menu.stateWorkshopParts = new StateWorkshopParts { buyButton = Button("Buy", _workshop), buy2Button = Button("Buy2", _workshop), equipButton = Button("Equip", _workshop), partText = Add<BravoText>("PartText", _workshop) };
+        TypeBuild _build = BuildManager.Instance.GetTypeBuild();
+        StateWorkshop _ws = _menu.stateWorkshop = new StateWorkshop { nextCar = Button("NextCar", _workshop), previousCar = Button("PreviousCar", _workshop), screenshotButton = Button("Screenshot", _workshop), options = Obj("WorkshopOptions", _pivot).transform, customizeOptions = Obj("CustomizeOptions", _pivot).transform };
+        _ws.category = _build == TypeBuild.Boat ? global::Blackboard.ScenarioType.WATER : _build == TypeBuild.Dirt ? global::Blackboard.ScenarioType.DIRT : global::Blackboard.ScenarioType.F1;
+        foreach (string _area in global::Blackboard.Instance.vehicleSpecs.categories[(int)_ws.category].Keys)
+        {
+            Button(_area == "chassis" && _build == TypeBuild.Boat ? "chassisBoat" : _area, _area == "decal" ? _ws.customizeOptions : _ws.options);
+        }
+        Button("customize", _ws.options);
+        _menu.stateWorkshopParts = new StateWorkshopParts { buyButton = Button("Buy", _workshop), buy2Button = Button("Buy2", _workshop), equipButton = Button("Equip", _workshop), partText = Add<BravoText>("PartText", _workshop), options = Obj("PartsOptions", _pivot).transform };
 
         // The career screen.
         Transform _career = Obj("Career", _root.transform).transform;
@@ -100,6 +109,7 @@ public static partial class Scenes
         _state.trackSelector.stageText = Add<BravoText>("StageText", _state.trackSelector.transform);
         _state.gobutton = Button("Go", _panel);
         _state.simulateButton = Button("Simulate", _panel);
+        MenuTutorials(_menu);
         _root.SetActive(true);
     }
 

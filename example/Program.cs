@@ -59,6 +59,16 @@ public static class Program
             case "clickui":
                 Click(_words[0], new Vector3(float.Parse(_words[1]), float.Parse(_words[2]), 0));
                 break;
+            case "set":
+                foreach (DebugMenuValue _value in UnityEngine.Object.FindObjectsOfType(typeof(DebugMenuValue)))
+                {
+                    if (_value.name == _words[1])
+                    {
+                        _value.val = float.Parse(_words[2]);
+                        Console.WriteLine(_value.name + " = " + _value.val);
+                    }
+                }
+                break;
             case "save":
                 Console.WriteLine(JsonFx.Json.JsonWriter.Serialize(Blackboard.Instance.saveGame));
                 break;

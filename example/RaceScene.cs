@@ -42,6 +42,8 @@ public static partial class Scenes
         _race.stateDebugMenu = new RaceState.StateDebugMenu { debugMenuPrefab = DebugMenuPrefab() };
 
         Add<CriticalZoneManager>("CriticalZoneManager", null);
+        CriticalZones(_go.transform);
+        TutorialControlsScene(_race);
         _go.SetActive(true);
     }
 
@@ -114,6 +116,8 @@ public static partial class Scenes
         _display.hudWatchRaceResults = Add<HudWatchRaceResults>("HudWatchRaceResults", _go.transform);
         _display.hudWatchRaceResults.gameObject.SetActive(false);
         _display.hudWatchRaceResults.SkipButton = Button("Skip", _display.hudWatchRaceResults.transform);
+        _display.assynchMessage = Add<BravoText>("AssynchMessage", _go.transform);
+        _display.assynchMessage.gameObject.SetActive(false);
         _display.countdown = Add<Countdown>("Countdown", _go.transform);
         _display.countdown.gameObject.SetActive(false);
 
@@ -158,7 +162,8 @@ public static partial class Scenes
 
     private static GameObject DebugMenuPrefab()
     {
-        GameObject _go = Engine.Prefab(new GameObject("DebugMenu"));
+        // Inactive, as the race opens it only for a debug race.
+        GameObject _go = Engine.Prefab(Obj("DebugMenu", null, false));
         DebugMenu _menu = _go.AddComponent<DebugMenu>();
         _menu.goButton = Button("DebugGo", _go.transform);
         Func<string, float, DebugMenuValue> _value = (string _name, float _val) =>

@@ -48,6 +48,12 @@ public static partial class Scenes
         if (gameMode != null)
         {
             _bb.raceConfig.gameMode = gameMode.Value;
+            if (gameMode == global::Blackboard.GameMode.TimeTrial)
+            {
+                // A time trial is a run against the clock and the ghost alone, as no CPU car's
+                // finish may end it.
+                _bb.raceConfig.nCars = 1;
+            }
         }
     }
 

@@ -14,6 +14,7 @@ public class Display : MonoBehaviour
     public Rankings rankings;
     public TopBar topBar;
     public CarMarker[] ghostMarkers = new CarMarker[2];
+    public BravoText assynchMessage;
     public SaveGame.GameConfig.ControlType controlType;
     public SaveGame.GameConfig.WheelPosition wheelPosition;
     public SaveGame.GameConfig.WheelSize wheelSize;
@@ -52,10 +53,13 @@ public class Display : MonoBehaviour
 
     public void ShowAssynchMultiplayerMessage(string _message)
     {
+        assynchMessage.SetText(_message);
+        assynchMessage.gameObject.SetActive(true);
         Debug.Log("Message: " + _message);
     }
 
     public void HideAssynchMultiplayerMessage()
     {
+        assynchMessage.gameObject.SetActive(false);
     }
 }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// A recorded run: the car's parts, its samples and its finish time.
+/// A recorded run: the car's parts, its finish time and a position and rotation every sampleTime
+/// seconds from the start. Stored as JSON (in a file, or as base64 in a match).
 /// </summary>
 [Serializable]
 public class GhostData

@@ -64,10 +64,25 @@ public class Match
     public RaceData solvedRace = new RaceData();
     public RaceData onGoingRace = new RaceData();
 
+    /// <summary>
+    /// The turn of the player whose turn it is: racing the opponent's ghost when solvedRace holds
+    /// only theirs; watching solvedRace's two ghosts once the opponent has also recorded the next
+    /// race (onGoingRace); else recording a race for the opponent.
+    /// </summary>
     public MatchState RaceState
     {
         get
         {
+            bool _mine = !string.IsNullOrEmpty(solvedRace.GetGhost(turn));
+            bool _theirs = !string.IsNullOrEmpty(solvedRace.GetGhost(1 - turn));
+            if (_theirs && !_mine)
+            {
+                return MatchState.RaceAgainstOpponent;
+            }
+            if (_theirs && !string.IsNullOrEmpty(onGoingRace.GetGhost(1 - turn)))
+            {
+                return MatchState.WatchingResults;
+            }
             return MatchState.RecordingRaceForOpponent;
         }
     }

@@ -898,6 +898,7 @@ public class RaceState : MonoBehaviour
 
             int money = Blackboard.Instance.careerDef.tier[Blackboard.Instance.saveGame.careerProgression.GetHighestTier()].multiplayerReward;
             Match match = Blackboard.Instance.assynchMatchInfo.match;
+            display.rankings.SetButtons(false, false, true);
             switch (match.RaceState)
             {
                 case Match.MatchState.WatchingResults:
@@ -1012,7 +1013,8 @@ public class RaceState : MonoBehaviour
 
     /// <summary>
     /// Off-track resets never happen in WATER races. The player goes through the fading reset
-    /// state, and it is entered only once. CPU cars are reset at once.
+    /// state, and it is entered only once and not once the race has ended. CPU cars are reset at
+    /// once.
     /// </summary>
     public void OnTargetOutOfCircuit(LapCounter.TargetData _target, float _offset)
     {
@@ -1020,7 +1022,7 @@ public class RaceState : MonoBehaviour
         {
             if (_target.target.gameObject == carUser)
             {
-                if (fsm.GetCurrentState() != stateResetCar)
+                if (fsm.GetCurrentState() != stateResetCar && fsm.GetCurrentState() != stateRaceEnd)
                 {
                     fsm.ChangeState(stateResetCar);
                 }
@@ -1780,7 +1782,11 @@ public class RaceState : MonoBehaviour
             flickering.Set(owner.carUser, 3, 0.2f);
             Blackboard.Instance.fader.Fade(Fader.FadeType.FadeOut, 0.5f);
 
-            ChangeState(owner.stateRace);
+            // A race that ended during the fade stays ended.
+            if (fsm.GetCurrentState() == this)
+            {
+                ChangeState(owner.stateRace);
+            }
         }
     }
 

@@ -1,12 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// The match score under the results.
+/// The match score under the results, with the players' names.
 /// </summary>
 public class RankingsMultiplayer : MonoBehaviour
 {
     public void Set(Match _match)
     {
-        Debug.Log("Score: " + _match.GetPlayer(0).score + " - " + _match.GetPlayer(1).score);
+        string _score = "Score:";
+        for (int i = 0; i < 2; i++)
+        {
+            Match.Player _player = _match.GetPlayer(i);
+            _player.user.GetUserName(true, (string _name) => { _score += (i == 0 ? " " : " - ") + _name + " " + _player.score; });
+        }
+        Debug.Log(_score);
     }
 }

@@ -7,6 +7,14 @@ using UnityEngine;
 [Serializable]
 public class StateMainMenu : MainMenuState
 {
+    public Transform options;
+
+    public override void Enter()
+    {
+        base.Enter();
+        owner.bottomBar.Show(options);
+    }
+
     public override void OnOptionClicked(int _idx, Transform _option)
     {
         if (_option.name == "career")

@@ -155,6 +155,7 @@ public static class TRN2Utils
     /// </summary>
     public static void SetupCar(IVehicle _vehicle, Blackboard.ScenarioType _scenario, float _speed, float _accel, float _stiffness)
     {
+        Debug.Log("Car " + ((Component)_vehicle).name + ": speed " + _speed.ToString("0.##") + " accel " + _accel.ToString("0.##") + " handling " + _stiffness.ToString("0.##"));
         _vehicle.Setup(10 + 30 * _speed, 4 + 16 * _accel, 40 + 120 * _stiffness);
     }
 
@@ -172,9 +173,13 @@ public static class TRN2Utils
         return DataStore.persistentDataPath + "/ghost_" + Application.loadedLevelName + "_" + Blackboard.Instance.raceConfig.circuitIdx + ".json";
     }
 
+    /// <summary>
+    /// The signed-in user's slot in the current match.
+    /// </summary>
     public static int GetAssynchPlayerIdx()
     {
-        return 0;
+        Blackboard.AssynchMatchInfo _info = Blackboard.Instance.assynchMatchInfo;
+        return _info.match.GetPlayer(1).user.objectId == _info.user.objectId ? 1 : 0;
     }
 
     public static int GetAssynchOpponentIdx()
@@ -182,8 +187,13 @@ public static class TRN2Utils
         return 1 - GetAssynchPlayerIdx();
     }
 
+    /// <summary>
+    /// Stores the match on the server as the race left it, then goes back to the menu.
+    /// </summary>
     public static void LoadNextAssynchMultiplayerScene()
     {
+        Match _match = Blackboard.Instance.assynchMatchInfo.match;
+        MatchServer.StoreMatch(_match.objectId, _match.Encode());
         SceneLoader.LoadScene("main_menu");
     }
 }

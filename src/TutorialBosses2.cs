@@ -29,12 +29,31 @@ public abstract class TutorialBosses2 : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// Calls back once, on the first tap on the bottom bar's career option.
+    /// </summary>
     protected void WaitCareerClick(Action _onClicked)
     {
-        menuState2.bottomBar.onOptionClicked += (int _idx, Transform _option) => { _onClicked(); };
+        Action<int, Transform> _handler = null;
+        _handler = (int _idx, Transform _option) =>
+        {
+            if (_option.name == "career")
+            {
+                menuState2.bottomBar.onOptionClicked -= _handler;
+                _onClicked();
+            }
+        };
+        menuState2.bottomBar.onOptionClicked += _handler;
     }
 
+    /// <summary>
+    /// The step ends (the object is removed) on the first tap on any item of the career map.
+    /// </summary>
     protected void WaitAnyRaceClick()
     {
+        menuState2.stateCareer.careerMap.onItemClicked += (int _tier, Blackboard.ScenarioType _category, TierNode.ItemType _item, Transform _transform) =>
+        {
+            Destroy(gameObject);
+        };
     }
 }

@@ -39,7 +39,7 @@ public class TutorialControls : MonoBehaviour
         AwaitingFourthLap
     }
 
-    Status status = Status.Welcome;
+    Status status = Status.None;
 
     delegate void OnCheckOK();
     OnCheckOK onCheckOK;

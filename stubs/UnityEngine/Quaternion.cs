@@ -36,6 +36,12 @@ public struct Quaternion
 
     public static float Angle(Quaternion a, Quaternion b) => 2f * MathF.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * Mathf.Rad2Deg;
 
+    public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+    {
+        var q = System.Numerics.Quaternion.Slerp(new System.Numerics.Quaternion(a.x, a.y, a.z, a.w), new System.Numerics.Quaternion(b.x, b.y, b.z, b.w), Mathf.Clamp01(t));
+        return new Quaternion(q.X, q.Y, q.Z, q.W);
+    }
+
     public static Quaternion AngleAxis(float angle, Vector3 axis)
     {
         var n = axis.normalized * MathF.Sin(angle * Mathf.Deg2Rad / 2);
