@@ -50,8 +50,8 @@ public static partial class Scenes
             _bb.raceConfig.gameMode = gameMode.Value;
             if (gameMode == global::Blackboard.GameMode.TimeTrial)
             {
-                // A time trial is a run against the clock and the ghost alone, as no CPU car's
-                // finish may end it.
+                // A time trial is the player against the clock and the ghost: no CPU cars, whose
+                // finish would end it.
                 _bb.raceConfig.nCars = 1;
             }
         }

@@ -22,6 +22,8 @@ public class EngineCollection
         Environment.SetEnvironmentVariable("GAME_SETTINGS_URL", null);
         Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", null);
         Environment.SetEnvironmentVariable("GAME_BUILD", null);
+        Environment.SetEnvironmentVariable("GAME_SERVER_PATH", Path.Combine(_path, "server"));
+        Environment.SetEnvironmentVariable("GAME_PLAYER", null);
         return _path;
     }
 }
