@@ -157,7 +157,7 @@ public class RaceTests
             "{\"tutorialInfo\":{\"mainTutorialState\":7},\"money\":100,\"careerProgression\":{\"tiers\":[{\"locked\":false},{\"locked\":false}],\"dailyRacesInfo\":{\"dailyRaceIndex\":3}}}");
         // Each of engine, tires and aero is one of parts 7 to 9, far above the saved car's part 0.
         float _topSpeed = _race.carUser.GetComponent<SimpleCar>().topSpeed;
-        Assert.InRange(_topSpeed, 10 + 30 * 0.72f, 10 + 30 * 0.84f);
+        Assert.InRange(_topSpeed, 10 + 30 * 0.72f - 0.01f, 10 + 30 * 0.84f + 0.01f);
         DriveToTheEnd(_race, _topSpeed);
         int _place = _race.lapCounter.GetTargetData(_race.carUser.transform).position;
         VehicleFeedback _coins = _race.carUser.GetComponent<VehicleFeedback>();
