@@ -25,20 +25,6 @@ public class MultiplayerTests
         return Object.FindObjectOfType<RaceState>();
     }
 
-    /// <summary>
-    /// Lets the CPU driver steer the player's car at that top speed to the results.
-    /// </summary>
-    private static void Drive(RaceState _race, float _topSpeed)
-    {
-        _race.carUser.GetComponent<TurnController>().enabled = false;
-        _race.carUser.GetComponent<CarIA>().controEnabled = true;
-        _race.carUser.GetComponent<SimpleCar>().topSpeed = _topSpeed;
-        for (int i = 0; i < 3000 && _race.GetComponent<FSM>().GetCurrentState() != _race.stateRaceEnd; i++)
-        {
-            Engine.Frame();
-        }
-    }
-
     private static void Next()
     {
         Program.Tap("Next");
@@ -63,7 +49,7 @@ public class MultiplayerTests
         Program.Tap("career");
 
         // A records a race for B, and the turn goes to B.
-        Drive(Turn("A"), 20);
+        RaceTests.DriveToTheEnd(Turn("A"), 20);
         Next();
         Assert.Contains("Message: Record a race for B", log);
         Assert.Contains("Results: FINISHED", log);
@@ -77,7 +63,7 @@ public class MultiplayerTests
         Assert.Equal(_match.solvedRace.scenario, SceneManager.GetActiveScene().name);
         Assert.Contains("Message: Race against A", log);
         Assert.Equal("A", _race.lapCounter.targets[0].target.name);
-        Drive(_race, 40);
+        RaceTests.DriveToTheEnd(_race, 40);
         Assert.Contains("Results: YOU WIN money 500 money2 0", log);
         Assert.Contains("Score: A 0 - B 1", log);
         Assert.Equal(600, JsonFx.Json.JsonReader.Deserialize<SaveGame>(File.ReadAllText(_data + "/saveGame.json")).money);
@@ -88,7 +74,7 @@ public class MultiplayerTests
         Next();
 
         // B's turn goes on: B records the next race for A.
-        Drive(Turn("B"), 40);
+        RaceTests.DriveToTheEnd(Turn("B"), 40);
         Next();
         Assert.Contains("Message: Record a race for A", log);
         Assert.Equal(0, Stored().turn);

@@ -34,13 +34,7 @@ public class RaceModeTests
         log.Clear();
         RaceState _race = Open(Blackboard.GameMode.TimeTrial);
         Program.Run("tap DebugGo");
-        _race.carUser.GetComponent<TurnController>().enabled = false;
-        _race.carUser.GetComponent<CarIA>().controEnabled = true;
-        _race.carUser.GetComponent<SimpleCar>().topSpeed = _topSpeed;
-        for (int i = 0; i < 3000 && _race.GetComponent<FSM>().GetCurrentState() != _race.stateRaceEnd; i++)
-        {
-            Engine.Frame();
-        }
+        RaceTests.DriveToTheEnd(_race, _topSpeed);
         Assert.Equal("Results: " + _result + " money 0 money2 0", log.Find(x => x.StartsWith("Results: ")));
         return GhostData.Load(TRN2Utils.GetGhostPath()).raceTime;
     }

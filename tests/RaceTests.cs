@@ -33,7 +33,7 @@ public class RaceTests
     /// <summary>
     /// Lets the CPU driver steer the player's car at that top speed, and runs to the results.
     /// </summary>
-    private static void DriveToTheEnd(RaceState _race, float _topSpeed)
+    public static void DriveToTheEnd(RaceState _race, float _topSpeed)
     {
         _race.carUser.GetComponent<TurnController>().enabled = false;
         _race.carUser.GetComponent<CarIA>().controEnabled = true;
