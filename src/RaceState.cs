@@ -1815,6 +1815,15 @@ public class RaceState : MonoBehaviour
             {
                 GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Tutorial:95:ShowResults_3");
             }
+            // A tutorial career race moves the tutorial on by one step: a series step to Bosses,
+            // Bosses to Shop, Shop to End.
+            SaveGame.TutorialInfo _tutorialInfo = Blackboard.Instance.saveGame.tutorialInfo;
+            if (Blackboard.Instance.raceConfig.gameMode == Blackboard.GameMode.Championship && !Blackboard.Instance.raceConfig.careerSettings.ignoreCareerSettings &&
+                _tutorialInfo.mainTutorialState != SaveGame.TutorialInfo.MaintutorialState.NOT_STARTED && _tutorialInfo.mainTutorialState < SaveGame.TutorialInfo.MaintutorialState.End)
+            {
+                _tutorialInfo.mainTutorialState = (_tutorialInfo.mainTutorialState < SaveGame.TutorialInfo.MaintutorialState.Bosses) ? SaveGame.TutorialInfo.MaintutorialState.Bosses : _tutorialInfo.mainTutorialState + 1;
+                Blackboard.Instance.Save();
+            }
 
             owner.display.rankings.buttonMainMenu.onTouch += OnButtonTouch;
             owner.display.rankings.buttonRetry.onTouch += OnButtonTouch;

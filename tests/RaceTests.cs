@@ -150,6 +150,21 @@ public class RaceTests
         }
     }
 
+    [Theory]
+    [InlineData(1, TierNode.ItemType.Race, "Tutorial:27:ShowResults_1", 4)]
+    [InlineData(5, TierNode.ItemType.Boss, "Tutorial:95:ShowResults_3", 6)]
+    public void ATutorialRacesResultsMoveTheSaveToTheNextStep(int _state, TierNode.ItemType _item, string _shown, int _next)
+    {
+        RaceState _race = Race("track_F1_01", _item, 0, 2, "{\"tutorialInfo\":{\"mainTutorialState\":" + _state + "}}");
+        if (_item == TierNode.ItemType.Boss)
+        {
+            Program.Run("tap OK");
+        }
+        DriveToTheEnd(_race, 6);
+        Assert.Contains("design " + _shown, GameAnalyticsSDK.GameAnalytics.events);
+        Assert.Equal((SaveGame.TutorialInfo.MaintutorialState)_next, Saved().tutorialInfo.mainTutorialState);
+    }
+
     [Fact]
     public void DailyRaceGivesARandomCarAndPaysTheHighestTiersReward()
     {
