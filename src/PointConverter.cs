@@ -113,6 +113,7 @@ public class PointConverter : MonoBehaviour
         }
 
             //Restart Coroutine
+        StopAllCoroutines();
         StartCoroutine(Animation());
 
     }
@@ -142,6 +143,7 @@ public class PointConverter : MonoBehaviour
         }
 
         //Restart Coroutine
+        StopAllCoroutines();
         StartCoroutine(Animation());
 
     }
@@ -158,7 +160,7 @@ public class PointConverter : MonoBehaviour
         Vector2 ViewportPosition = (Vector2)camera.ScreenToViewportPoint(Input.mousePosition);
 
         // Screen Position of this GameObject from the Camera Component  
-        Vector2 ScreenPosition = (Vector2)camera.WorldToViewportPoint(_birth.position);
+        Vector2 ScreenPosition = (Vector2)camera.WorldToScreenPoint(_birth.position);
 
         //Enable pointers  
         for (int i = 0; i < pointer.numberOfInstances; i++)
@@ -169,11 +171,12 @@ public class PointConverter : MonoBehaviour
             Vector2 offset = new Vector2(ScreenPosition.x - CanvasRect.sizeDelta.x * .5f + pointer.distanceSiblings.x, ScreenPosition.y - CanvasRect.sizeDelta.y * .5f + pointer.distanceSiblings.y);
 
             //Add distance offset to point
-            Vector2 _positionUI = new Vector2(PosRandomizer(ScreenPosition.x, PosRandomizer(ScreenPosition.x + pointer.distanceSiblings.x, ScreenPosition.x - pointer.distanceSiblings.x)), PosRandomizer(ScreenPosition.y, PosRandomizer(ScreenPosition.y + pointer.distanceSiblings.y, ScreenPosition.y - pointer.distanceSiblings.y)));
+            Vector2 _positionUI = new Vector2(PosRandomizer(offset.x, PosRandomizer(offset.x + pointer.distanceSiblings.x, offset.x - pointer.distanceSiblings.x)), PosRandomizer(offset.y, PosRandomizer(offset.y + pointer.distanceSiblings.y, offset.y - pointer.distanceSiblings.y)));
             _animObjects[i].GetComponent<Image>().rectTransform.anchoredPosition = _positionUI;
         }
 
         //Restart Coroutine
+        StopAllCoroutines();
         StartCoroutine(Animation());
     }
 

@@ -1497,8 +1497,9 @@ public class RaceState : MonoBehaviour
         }
 
         /// <summary>
-        /// At the end of the countdown, all cars get physics, and the recorder and ghosts are
-        /// unpaused in the same frame so their times line up.
+        /// At the end of the countdown, all cars but the ghosts get physics (a ghost stays
+        /// kinematic until its replay ends), and the recorder and ghosts are unpaused in the same
+        /// frame so their times line up.
         /// </summary>
         public override void Exit()
         {
@@ -1509,7 +1510,7 @@ public class RaceState : MonoBehaviour
 
             foreach (GhostPlayer p in owner.carsGhost)
             {
-                p.GetComponent<Rigidbody>().isKinematic = false;
+                p.GetComponent<Rigidbody>().isKinematic = true;
             }
 
             if (owner.carUser != null)

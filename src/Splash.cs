@@ -162,12 +162,12 @@ public class Splash : MonoBehaviour {
         ParseInt(TweaksManager.GetGameConfigurationValue("coins2pack4"), ref _gameParams.coins2pack4);
 
         string _dailyRacesStartTimeStr = TweaksManager.GetGameConfigurationValue("dailyRacesStartTime");
-        // The value is expected as "H:M". A string with no ':' throws on index 1.
+        // The value is expected as "H:M". A string with no ':' keeps the old minutes.
         if (_dailyRacesStartTimeStr != null)
         {
             string[] _dailyRacesStartTime = _dailyRacesStartTimeStr.Split(':');
             ParseInt(_dailyRacesStartTime[0], ref _gameParams.dailyRacesStartTimeHour);
-            ParseInt(_dailyRacesStartTime[1], ref _gameParams.dailyRacesStartTimeMinutes);
+            ParseInt(_dailyRacesStartTime.Length > 1 ? _dailyRacesStartTime[1] : null, ref _gameParams.dailyRacesStartTimeMinutes);
         }
 
         ParseInt(TweaksManager.GetGameConfigurationValue("gachaMachinePrice"), ref _gameParams.gachaMachinePrice);
@@ -256,7 +256,7 @@ public class Splash : MonoBehaviour {
     private bool ParseFloat(string _str, ref float _f)
     {
         float _tempFloat;
-        if (float.TryParse(_str, out _tempFloat))
+        if (float.TryParse(_str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _tempFloat))
         {
             _f = _tempFloat;
             return true;

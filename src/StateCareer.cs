@@ -91,6 +91,7 @@ public class StateCareer : MainMenuState
         var careerRaces = Blackboard.Instance.careerDef.tier[currentTier].tierRaces[(int)currentRaceCategory].ladderRaces;
         var playerSettings = TRN2Utils.GetCarSpecs(currentRaceCategory);
         currentTrack = _idx;
+        Blackboard.Instance.saveGame.currentRaceVal = currentTrack;
         // A reward of 0 hides its label rather than showing "0".
         rewardTxt.gameObject.SetActive(careerRaces.races[currentTrack].reward != 0);
         rewardTxt.SetText(string.Empty + careerRaces.races[currentTrack].reward);
@@ -253,7 +254,7 @@ public class StateCareer : MainMenuState
                 i = Mathf.Min(i, Blackboard.Instance.saveGame.careerProgression.GetTierProgression(currentTier).Get(currentRaceCategory).raceSeriesStage);
                 Blackboard.Instance.saveGame.lastRaceReal = "Race_" + i;
                 Blackboard.Instance.saveGame.lastRaceVal = i;
-                Blackboard.Instance.saveGame.currentRaceVal = currentTrack;
+                Blackboard.Instance.saveGame.currentRaceVal = i;
                 // These arrays are indexed by category. The order F1, offroad, boat must match
                 // Blackboard.ScenarioType, and a category beyond 2 would be out of range.
                 var stageSprites = new[] {"f1_race_icon", "offroad_race_icon", "boat_race_icon"};
@@ -353,13 +354,12 @@ public class StateCareer : MainMenuState
         rewardTxt.SetText(string.Empty + _reward);
         reward2Txt.gameObject.SetActive(_reward2 != 0);
         reward2Txt.SetText(string.Empty + _reward2);
-        // The warnings computed here use currentTrack as it was before the stage selection below
-        // updates it.
+        // The warnings computed here use the stage about to be selected below.
         warningsNode.SetActive(_difficulty != -1);
         if (_difficulty != -1)
         {
             var playerSettings = TRN2Utils.GetCarSpecs(currentRaceCategory);
-            var raceCPUSettings = Blackboard.Instance.careerDef.tier[currentTier].tierRaces[(int)currentRaceCategory].ladderRaces.races[currentTrack].cpuSettings;
+            var raceCPUSettings = Blackboard.Instance.careerDef.tier[currentTier].tierRaces[(int)currentRaceCategory].ladderRaces.races[_selectedStage].cpuSettings;
             SetWarnings(playerSettings, raceCPUSettings);
         }
         trackSelector.gameObject.SetActive(_numStages > 0);
@@ -601,8 +601,8 @@ public class StateCareer : MainMenuState
                             var category = Blackboard.Instance.saveGame.careerProgression.GetTierProgression(currentTier).Get(currentRaceCategory);
                             // Progress advances only when the frontier stage itself is won.
                             // Winning an earlier stage leaves raceSeriesStage unchanged because of
-                            // the Min with currentTrack + 1.
-                            category.raceSeriesStage = Mathf.Min(category.raceSeriesStage + 1, currentTrack+1);
+                            // the Max with currentTrack + 1.
+                            category.raceSeriesStage = Mathf.Max(category.raceSeriesStage, currentTrack+1);
                         }
                         else
                         {

@@ -78,6 +78,7 @@ public class TutorialBoats : MonoBehaviour {
     /// The click index and option are ignored; only the career button was left enabled.
     /// </summary>
     void OnCareerButtonClicked(int _idx, Transform _option) {
+        menuBottomBar.onOptionClicked -= OnCareerButtonClicked;
         GameAnalytics.NewDesignEvent("Tutorial:14:PushButtonMap_1");
 
         // Clears the highlight while the next popup is shown.

@@ -53,13 +53,13 @@ public class TutorialControls : MonoBehaviour
         // Removed again in OnDestroy.
         this.onCheckOK += new OnCheckOK(this.CheckGiro);
 
-        // KEYBOARD is the default. The control type is switched to TOUCH only while the tutorial
-        // is running.
-        Blackboard.Instance.saveGame.gameConfig.controlType = SaveGame.GameConfig.ControlType.KEYBOARD;
         // The tutorial runs only when career settings apply and it has not been started. In any
-        // other case this object removes itself.
+        // other case this object removes itself, and the player's control type is kept.
         if (!Blackboard.Instance.raceConfig.careerSettings.ignoreCareerSettings && Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState == SaveGame.TutorialInfo.MaintutorialState.NOT_STARTED)
         {
+            // KEYBOARD is the default. The control type is switched to TOUCH only while the
+            // tutorial is running.
+            Blackboard.Instance.saveGame.gameConfig.controlType = SaveGame.GameConfig.ControlType.KEYBOARD;
             this.tutorial = Instantiate(this.tutorialPrefab).GetComponent<Tutorial>();
             tutorial.transform.parent = this.transform;
 
@@ -291,7 +291,7 @@ public class TutorialControls : MonoBehaviour
         {
             // Adds up the absolute change since the previous frame, so steering back and forth
             // also counts toward the 70.
-            ratioCheck += Mathf.Abs(aux - tc.directionMarkerProp.transform.localEulerAngles.y);
+            ratioCheck += Mathf.Abs(Mathf.DeltaAngle(aux, tc.directionMarkerProp.transform.localEulerAngles.y));
             if (ratioCheck > 70)
             {
 
@@ -318,13 +318,13 @@ public class TutorialControls : MonoBehaviour
             aux = tc.directionMarkerProp.transform.localEulerAngles.y;
             yield return null;
         }
-        // The wheel is locked while the state machine changes to the countdown, then unlocked
-        // again.
+        // The wheel is locked while the state machine changes to the countdown, and stays locked
+        // until AwaitingCountdown sees the race start.
         tc.blockWheel = true;
         this.DeactivateFingers();
         raceStateFSM = raceState.GetComponent<FSM>();
         raceStateFSM.ChangeState(raceState.stateCountdown);
-        tc.blockWheel = false;
+        tc.blockWheel = true;
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Tutorial:7:CoutDown_Race_1");
         this.status = Status.AwaitingCountdown;
     }
@@ -343,7 +343,7 @@ public class TutorialControls : MonoBehaviour
         {
             // Each step lerps from the current angle rather than the starting one, so the marker
             // closes in faster as t grows.
-            tc.directionMarkerProp.transform.localEulerAngles = new Vector3(tc.directionMarkerProp.transform.localEulerAngles.x, Mathf.Lerp(tc.directionMarkerProp.transform.localEulerAngles.y, yRotation, t), tc.directionMarkerProp.transform.localEulerAngles.z);
+            tc.directionMarkerProp.transform.localEulerAngles = new Vector3(tc.directionMarkerProp.transform.localEulerAngles.x, Mathf.LerpAngle(tc.directionMarkerProp.transform.localEulerAngles.y, yRotation, t), tc.directionMarkerProp.transform.localEulerAngles.z);
             t += Time.deltaTime;
             yield return null;
         }

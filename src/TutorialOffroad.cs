@@ -84,14 +84,14 @@ public class TutorialOffroad : MonoBehaviour
 
             GameAnalytics.NewDesignEvent("Tutorial:13:PushPupUp_3");
 
-			// The handler is added once and never removed, so later career clicks fire it again
-			// while this object lives.
+			// The handler removes itself on the first career click.
 			menuBottomBar.onOptionClicked += OnCareerButtonClicked;
 		});
 	}
 	
 	private void OnCareerButtonClicked(int _idx, Transform _option)
 	{
+        menuBottomBar.onOptionClicked -= OnCareerButtonClicked;
         GameAnalytics.NewDesignEvent("Tutorial:14:PushButtonMap_1");
 
 		tutorial.SetTarget(null, null, null);

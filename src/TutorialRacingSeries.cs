@@ -78,13 +78,14 @@ public class TutorialRacingSeries : MonoBehaviour
 
             GameAnalytics.NewDesignEvent("Tutorial:13:PushPupUp_3");
 
-			// The handler is never removed, so each later career click re-runs it.
+			// The handler removes itself on the first career click.
 			menuBottomBar.onOptionClicked += OnCareerButtonClicked;
 		});
 	}
 	
 	private void OnCareerButtonClicked(int _idx, Transform _option)
 	{
+        menuBottomBar.onOptionClicked -= OnCareerButtonClicked;
         GameAnalytics.NewDesignEvent("Tutorial:14:PushButtonMap_1");
 
 		tutorial.SetTarget(null, null, null);

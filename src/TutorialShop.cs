@@ -335,6 +335,7 @@ public class TutorialShop : MonoBehaviour
 	{
 		GameAnalytics.NewDesignEvent("Tutorial:82:PushButtonMap_3");
 		GameAnalytics.NewDesignEvent("Tutorial:83:ShowMap_3");
+		onBottomBarClicked = delegate () { };
 
 		TRN2Utils.DoOnNextFrame(this, delegate ()
 		{
@@ -359,8 +360,8 @@ public class TutorialShop : MonoBehaviour
 					tutorial.SetTarget(camera3D, f1BossButton, f1BossButton.gameObject);
 					Tutorial.Disable(tierNode.transform);
 					Tutorial.Enable(f1BossButton.transform);
-					// This uses += and is never removed, so reaching this step again would
-					// subscribe the handler a second time.
+					// This uses += and is never removed; later bar clicks do nothing, so this
+					// step is reached once.
 					f1BossButton.onTouch += OnF1BossButtonClicked;
 					break;
 			}

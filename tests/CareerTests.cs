@@ -66,6 +66,13 @@ public class CareerTests
         Assert.True(_menu.stateCareer.warningSpeed.activeInHierarchy);
         Assert.Equal(4, Blackboard.Instance.raceConfig.handicapSettings.targetCPU);
 
+        // A career whose offroad series has a single race, as a downloaded one may, opens on it.
+        CareerDef.TierRaces _offroad = Blackboard.Instance.careerDef.tier[0].tierRaces[1];
+        _offroad.ladderRaces.races = new[] { _offroad.ladderRaces.races[0] };
+        Program.Tap("OffroadRace");
+        Assert.Equal("STAGE 1/1", _menu.stateCareer.trackSelector.stageText.GetText());
+        Program.Tap("F1Race");
+
         Program.Tap("Stage3");
         Assert.Equal(1, _menu.stateCareer.trackSelector.selectedStage);
         Program.Tap("Stage1");

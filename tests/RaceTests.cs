@@ -87,6 +87,10 @@ public class RaceTests
         Assert.True(_coins.overtakeCoins >= 3);
         Assert.Equal(2, _save.money2);
         Assert.Equal(1, _save.careerProgression.GetTierProgression(0).Get(Blackboard.ScenarioType.F1).raceSeriesStage);
+        // Off the track on the results, the race stays ended.
+        _race.carUser.transform.position += new Vector3(30, 0, 0);
+        Engine.Frames(30);
+        Assert.Same(_race.stateRaceEnd, _race.GetComponent<FSM>().GetCurrentState());
 
         // Past the tutorials, Next opens the prize machine over the results; closing it goes to the menu.
         Program.Run("tap Next");
@@ -99,7 +103,7 @@ public class RaceTests
     [Fact]
     public void OffThePodiumTheLadderPaysOnlyCoinsAndRetryCostsFuel()
     {
-        RaceState _race = Race("track_dirt_02", TierNode.ItemType.Race, 0, 4);
+        RaceState _race = Race("track_dirt_02", TierNode.ItemType.Race, 0, 4, "{\"tutorialInfo\":{\"mainTutorialState\":7},\"money\":100,\"gameConfig\":{\"controlType\":0}}");
         DriveToTheEnd(_race, 6);
         VehicleFeedback _coins = _race.carUser.GetComponent<VehicleFeedback>();
         Assert.Equal(3, _race.lapCounter.GetTargetData(_race.carUser.transform).position);
@@ -107,6 +111,8 @@ public class RaceTests
         SaveGame _save = Saved();
         Assert.Equal(100 + _coins.nitroCoins + _coins.driftCoins + _coins.overtakeCoins, _save.money);
         Assert.Equal(0, _save.careerProgression.GetTierProgression(0).Get(Blackboard.ScenarioType.DIRT).raceSeriesStage);
+        // A race with no tutorial keeps the player's touch controls.
+        Assert.Equal(SaveGame.GameConfig.ControlType.TOUCH, _save.gameConfig.controlType);
         Assert.Contains("design Lose_race:other_time:Category_00_:track_dirt_02_circuit0:Position = 3", GameAnalyticsSDK.GameAnalytics.events);
 
         Blackboard.Instance.gasMeter.units = 0;

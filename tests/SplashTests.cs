@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -81,6 +82,25 @@ public class SplashTests
         Assert.Equal(8, Blackboard.Instance.raceConfig.nLaps);
         Assert.Equal(1, Blackboard.Instance.raceConfig.nCars);
         Assert.Equal(new[] { "design Tutorial:1:StartLoading_1", "design Start_app:Category_00: = 1" }, GameAnalyticsSDK.GameAnalytics.events.GetRange(0, 2));
+
+        // A start time with no minutes keeps the old ones, and a device that writes decimals with
+        // a comma reads the served ones as written.
+        _data = EngineCollection.Fresh();
+        _files["/settings.json"] = "{\"rechargingSpeed\":\"0.5\",\"dailyRacesStartTime\":\"9\"}";
+        Environment.SetEnvironmentVariable("GAME_SETTINGS_URL", _url + "/settings.json");
+        CultureInfo _culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("track_F1_03", Launch());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = _culture;
+        }
+        _params = JsonFx.Json.JsonReader.Deserialize<GameParams>(File.ReadAllText(_data + "/gameParams.json"));
+        Assert.Equal(new[] { 9, 0 }, new[] { _params.dailyRacesStartTimeHour, _params.dailyRacesStartTimeMinutes });
+        Assert.Equal(0.5f, _params.rechargingSpeed);
     }
 
     [Fact]
