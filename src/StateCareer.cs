@@ -254,7 +254,7 @@ public class StateCareer : MainMenuState
                 i = Mathf.Min(i, Blackboard.Instance.saveGame.careerProgression.GetTierProgression(currentTier).Get(currentRaceCategory).raceSeriesStage);
                 Blackboard.Instance.saveGame.lastRaceReal = "Race_" + i;
                 Blackboard.Instance.saveGame.lastRaceVal = i;
-                Blackboard.Instance.saveGame.currentRaceVal = i;
+                Blackboard.Instance.saveGame.currentRaceVal = currentTrack;
                 // These arrays are indexed by category. The order F1, offroad, boat must match
                 // Blackboard.ScenarioType, and a category beyond 2 would be out of range.
                 var stageSprites = new[] {"f1_race_icon", "offroad_race_icon", "boat_race_icon"};
