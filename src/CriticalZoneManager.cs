@@ -42,7 +42,7 @@ public class CriticalZoneManager : MonoBehaviour
         // The scene name needs at least three '_' separated parts. For example, "track_F1_03"
         // gives "track_03_", and fewer parts throw.
         string[] splitedSceneName = SceneManager.GetActiveScene().name.Split('_');
-        string completeName = splitedSceneName.GetValue(0).ToString() + "_" + splitedSceneName.GetValue(2).ToString() + "_";
+        string completeName = splitedSceneName[0] + "_" + splitedSceneName[2] + "_";
         if (Blackboard.Instance.saveGame.firstTime)
             _state = "first_Time";
         else

@@ -77,10 +77,10 @@ public class PointConverter : MonoBehaviour
         RectTransform CanvasRect = canvas.GetComponent<RectTransform>();
 
         // Viewport position of this GameObject from the Camera Component  
-            Vector2 ViewportPosition = (Vector2)camera.ScreenToViewportPoint(Input.mousePosition);
+            Vector2 ViewportPosition = camera.ScreenToViewportPoint(Input.mousePosition);
 
         // Screen Position of this GameObject from the Camera Component  
-            Vector2 ScreenPosition = (Vector2)Input.mousePosition;
+            Vector2 ScreenPosition = Input.mousePosition;
 
     }
     public void ClickedPointUICamera()
@@ -91,10 +91,10 @@ public class PointConverter : MonoBehaviour
         RectTransform CanvasRect = canvas.GetComponent<RectTransform>();
 
         // Viewport position of this GameObject from the Camera Component  
-            Vector2 ViewportPosition = (Vector2)camera.ScreenToViewportPoint(Input.mousePosition);
+            Vector2 ViewportPosition = camera.ScreenToViewportPoint(Input.mousePosition);
 
         // Screen Position of this GameObject from the Camera Component  
-            Vector2 ScreenPosition = (Vector2)Input.mousePosition;
+            Vector2 ScreenPosition = Input.mousePosition;
 
             //Enable pointers  
         for (int i = 0; i < pointer.numberOfInstances; i++)
@@ -124,10 +124,10 @@ public class PointConverter : MonoBehaviour
         RectTransform CanvasRect = canvas.GetComponent<RectTransform>();
 
         // Viewport position of this GameObject from the Camera Component  
-        Vector2 ViewportPosition = (Vector2)camera.ScreenToViewportPoint(Input.mousePosition);
+        Vector2 ViewportPosition = camera.ScreenToViewportPoint(Input.mousePosition);
 
         // Screen Position of this GameObject from the Camera Component  
-        Vector2 ScreenPosition = (Vector2)Input.mousePosition;
+        Vector2 ScreenPosition = Input.mousePosition;
 
         //Enable pointers  
         for (int i = 0; i < pointer.numberOfInstances; i++)
@@ -157,10 +157,10 @@ public class PointConverter : MonoBehaviour
         RectTransform CanvasRect = canvas.GetComponent<RectTransform>();
 
         // Viewport position of this GameObject from the Camera Component  
-        Vector2 ViewportPosition = (Vector2)camera.ScreenToViewportPoint(Input.mousePosition);
+        Vector2 ViewportPosition = camera.ScreenToViewportPoint(Input.mousePosition);
 
         // Screen Position of this GameObject from the Camera Component  
-        Vector2 ScreenPosition = (Vector2)camera.WorldToScreenPoint(_birth.position);
+        Vector2 ScreenPosition = camera.WorldToScreenPoint(_birth.position);
 
         //Enable pointers  
         for (int i = 0; i < pointer.numberOfInstances; i++)

@@ -514,7 +514,7 @@ public class RaceState : MonoBehaviour
 
         if (feedBack != null)
         {
-            GameAnalyticsSDK.GameAnalytics.NewDesignEvent(winLose + "Category_0" + Blackboard.Instance.saveGame.careerProgression.GetHighestTier() + "_" + Blackboard.Instance.saveGame.lastRaceReal + ":" + Application.loadedLevelName + "_circuit" + Blackboard.Instance.raceConfig.circuitIdx + ":Position", (float)dataTemp.position);
+            GameAnalyticsSDK.GameAnalytics.NewDesignEvent(winLose + "Category_0" + Blackboard.Instance.saveGame.careerProgression.GetHighestTier() + "_" + Blackboard.Instance.saveGame.lastRaceReal + ":" + Application.loadedLevelName + "_circuit" + Blackboard.Instance.raceConfig.circuitIdx + ":Position", dataTemp.position);
             GameAnalyticsSDK.GameAnalytics.NewDesignEvent(winLose + "Category_0" + Blackboard.Instance.saveGame.careerProgression.GetHighestTier() + "_" + Blackboard.Instance.saveGame.lastRaceReal + ":" + Application.loadedLevelName + "_circuit" + Blackboard.Instance.raceConfig.circuitIdx + ":Time", raceTime);
             GameAnalyticsSDK.GameAnalytics.NewDesignEvent(winLose + "Category_0" + Blackboard.Instance.saveGame.careerProgression.GetHighestTier() + "_" + Blackboard.Instance.saveGame.lastRaceReal + ":" + Application.loadedLevelName + "_circuit" + Blackboard.Instance.raceConfig.circuitIdx + ":Nitros", feedBack.nitroCoins);
             GameAnalyticsSDK.GameAnalytics.NewDesignEvent(winLose + "Category_0" + Blackboard.Instance.saveGame.careerProgression.GetHighestTier() + "_" + Blackboard.Instance.saveGame.lastRaceReal + ":" + Application.loadedLevelName + "_circuit" + Blackboard.Instance.raceConfig.circuitIdx + ":Coins", (feedBack.driftCoins + feedBack.nitroCoins + feedBack.overtakeCoins));

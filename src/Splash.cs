@@ -27,9 +27,9 @@ public class Splash : MonoBehaviour {
     	// The run count is saved before it is reported, so the events carry the new value.
     	bb.saveGame.runCount++;
     	bb.Save();
-    	GameAnalytics.NewDesignEvent("Start_app:Category_0" + bb.saveGame.careerProgression.GetHighestTier().ToString() + ":" + bb.saveGame.lastRaceReal.ToString(), (float)bb.saveGame.runCount);
+    	GameAnalytics.NewDesignEvent("Start_app:Category_0" + bb.saveGame.careerProgression.GetHighestTier().ToString() + ":" + bb.saveGame.lastRaceReal.ToString(), bb.saveGame.runCount);
 
-        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, "Category_0" + bb.saveGame.careerProgression.GetHighestTier().ToString() + "", bb.saveGame.lastRaceReal, bb.saveGame.runCount);
+        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, "Category_0" + bb.saveGame.careerProgression.GetHighestTier().ToString(), bb.saveGame.lastRaceReal, bb.saveGame.runCount);
 	}
 	
 	void Update () {

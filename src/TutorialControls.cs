@@ -51,7 +51,7 @@ public class TutorialControls : MonoBehaviour
     void Start()
     {
         // Removed again in OnDestroy.
-        this.onCheckOK += new OnCheckOK(this.CheckGiro);
+        this.onCheckOK += this.CheckGiro;
 
         // The tutorial runs only when career settings apply and it has not been started. In any
         // other case this object removes itself, and the player's control type is kept.
@@ -462,7 +462,7 @@ public class TutorialControls : MonoBehaviour
         // The saved state moves forward by 1 plus the build offset. For example, with an offset of
         // 0 and a state of NOT_STARTED as 0, the result is 1. Start compares against NOT_STARTED,
         // so the tutorial will not open again once this has been saved.
-        tInfo.mainTutorialState = (SaveGame.TutorialInfo.MaintutorialState)((int)tInfo.mainTutorialState + (1 + BuildManager.Instance.GetIntBuild()));
+        tInfo.mainTutorialState = tInfo.mainTutorialState + (1 + BuildManager.Instance.GetIntBuild());
         // Progress is saved before the end popup shows, so closing the app during the popup still
         // counts the tutorial as done.
         Blackboard.Instance.Save();
@@ -498,6 +498,6 @@ public class TutorialControls : MonoBehaviour
 
     void OnDestroy()
     {
-        this.onCheckOK -= new OnCheckOK(this.CheckGiro);
+        this.onCheckOK -= this.CheckGiro;
     }
 }

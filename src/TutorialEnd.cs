@@ -21,7 +21,7 @@ public class TutorialEnd : MonoBehaviour
                     SaveGame.TutorialInfo v = Blackboard.Instance.saveGame.tutorialInfo;
 					// Advances to the next tutorial state. This relies on the enum values being in
 					// play order.
-					v.mainTutorialState = ((SaveGame.TutorialInfo.MaintutorialState)(v.mainTutorialState + 1));
+					v.mainTutorialState = v.mainTutorialState + 1;
 					Blackboard.Instance.Save();
 					UnityEngine.Object.Destroy(base.gameObject);
 				}, 10);

@@ -43,7 +43,7 @@ public class TutorialOffroad : MonoBehaviour
 				Blackboard.Instance.gasMeter.FillOneUnit();
             }
 			
-			tutorial = (UnityEngine.Object.Instantiate(tutorialPrefab) as GameObject).GetComponent<Tutorial>();
+			tutorial = UnityEngine.Object.Instantiate(tutorialPrefab).GetComponent<Tutorial>();
 			tutorial.transform.parent = this.transform;
 			tutorial.SetMenuCamera(menuCameraController, tutorial.tutorialCamera.transform, "Tutorial");
 			
