@@ -28,11 +28,10 @@ public class CriticalZoneManager : MonoBehaviour
 
     public void SaveCriticalData(CriticalZoneData _criticalData)
     {
-        CriticalZoneData _indx;
         // If no match is found, Remove(null) is a no-op, so the first save for a zone simply adds
         // it.
-        _indx = criticalPool.Find(x => x.name == _criticalData.name);
-        criticalPool.Remove(_indx);
+        CriticalZoneData _oldCriticalData = criticalPool.Find(x => x.name == _criticalData.name);
+        criticalPool.Remove(_oldCriticalData);
         criticalPool.Add(_criticalData);
     }
 

@@ -191,10 +191,9 @@ public class PointConverter : MonoBehaviour
         List<GameObject> _objs = new List<GameObject>(_animObjects);
 
 
-        var _r = _objs.Count;
         // Integer division, so 360 markers or fewer give a whole step. An empty pool throws a
         // divide-by-zero here.
-        int rotation = 360 / _r;
+        int rotation = 360 / _objs.Count;
         int counter = 0;
 
         // Runs once per frame until the break below.

@@ -322,15 +322,13 @@ public class RaceState : MonoBehaviour
                 else
                 {
                     carUser = TRN2Utils.CreateSavedCar(scenarioType);
-                    Blackboard.RaceConfig.CPUSettings newSpec = new Blackboard.RaceConfig.CPUSettings();
-                    newSpec = TRN2Utils.GetCarSpecs(scenarioType, Blackboard.Instance.saveGame.selectedPart.GetParts(scenarioType));
+                    Blackboard.RaceConfig.CPUSettings newSpec = TRN2Utils.GetCarSpecs(scenarioType, Blackboard.Instance.saveGame.selectedPart.GetParts(scenarioType));
                     TRN2Utils.SetupCar(carUser.GetComponent<IVehicle>(), scenarioType, newSpec.speed, newSpec.accel, newSpec.stiffness);
                 }
                 SetTransformOnGoalPos(carUser.transform, userIdx);
                 SetupUserCar(carUser);
 
-                Blackboard.RaceConfig.CareerSettings _careerSettings;
-                _careerSettings = Blackboard.Instance.raceConfig.careerSettings;
+                Blackboard.RaceConfig.CareerSettings _careerSettings = Blackboard.Instance.raceConfig.careerSettings;
                 // ignoreCareerSettings sends the race through the debug menu instead of the
                 // countdown.
                 if (!_careerSettings.ignoreCareerSettings)
@@ -689,8 +687,7 @@ public class RaceState : MonoBehaviour
                                             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, "Category_0" + Blackboard.Instance.saveGame.careerProgression.GetHighestTier().ToString(), Blackboard.Instance.saveGame.lastRaceReal);
                                         }
 
-                                        SaveGame.CareerProgression.TierProgression.CategoryProgression _categoryProgression;
-                                        _categoryProgression = Blackboard.Instance.saveGame.careerProgression.GetTierProgression(_careerSettings.tier).Get(scenarioType);
+                                        SaveGame.CareerProgression.TierProgression.CategoryProgression _categoryProgression = Blackboard.Instance.saveGame.careerProgression.GetTierProgression(_careerSettings.tier).Get(scenarioType);
 
                                         // Series progress moves only when the race played is the
                                         // player's current stage and the finish is in the top
@@ -798,7 +795,7 @@ public class RaceState : MonoBehaviour
                             display.rankings.SetButtons(false, true, true);
                             break;
                         case TierNode.ItemType.Boss:
-                            display.rankings.SetButtons(false, (_data.position == 0) ? false : true, true);
+                            display.rankings.SetButtons(false, _data.position != 0, true);
                             break;
                         case TierNode.ItemType.DailyRace:
                             display.rankings.SetButtons(false, false, true);
@@ -1365,8 +1362,7 @@ public class RaceState : MonoBehaviour
 
         GameObject car = TRN2Utils.CreateCar(scenarioType, dailyCarSpecs, true);
 
-        Blackboard.RaceConfig.CPUSettings newSpec = new Blackboard.RaceConfig.CPUSettings();
-        newSpec = TRN2Utils.GetCarSpecs(scenarioType, dailyCarSpecs);
+        Blackboard.RaceConfig.CPUSettings newSpec = TRN2Utils.GetCarSpecs(scenarioType, dailyCarSpecs);
         TRN2Utils.SetupCar(car.GetComponent<IVehicle>(), scenarioType, newSpec.speed, newSpec.accel, newSpec.stiffness);
         // CPUs get the same stats as the daily car, so only the handicap below separates them.
         foreach (GameObject g in carsCPU)

@@ -119,8 +119,7 @@ public class Splash : MonoBehaviour {
         }
         else
         {
-            HTTP.Request _r = new HTTP.Request("GET", _url);
-            HTTPRequest.DoRequest(_r,
+            HTTPRequest.DoRequest(new HTTP.Request("GET", _url),
                 (HTTP.Request r) => 
                 {
                     _onNewURLGet(r.response.Text, _url);

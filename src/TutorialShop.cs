@@ -165,8 +165,7 @@ public class TutorialShop : MonoBehaviour
 			GameAnalytics.NewDesignEvent("Tutorial:64:ShowBuyChassis");
 			// Money is set to the exact cost of F1 chassis 1 level 0, not added. Any prior balance
 			// is replaced, so the player can afford only this purchase.
-			int _money = Blackboard.Instance.vehicleSpecs.GetPartSpec(Blackboard.ScenarioType.F1, "chassis", 1).levels[0].cost.prize1;
-			Blackboard.Instance.saveGame.money = _money;
+			Blackboard.Instance.saveGame.money = Blackboard.Instance.vehicleSpecs.GetPartSpec(Blackboard.ScenarioType.F1, "chassis", 1).levels[0].cost.prize1;
 			tutorial.SetTarget(camera2D, buyButton, buyButton.gameObject);
 			Tutorial.Enable(buyButton.transform);
 			onBuyButtonClicked = OnBuyChassisClicked;
