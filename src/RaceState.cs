@@ -1332,15 +1332,15 @@ public class RaceState : MonoBehaviour
         Dictionary<string, int> dailyCarSpecs = new Dictionary<string, int>();
 
         System.Type type;
-        switch ((int)scenarioType)
+        switch (scenarioType)
         {
-            case 0:
+            case Blackboard.ScenarioType.F1:
                 type = typeof(VehicleSpecs.CarSpecs);
                 break;
-            case 1:
+            case Blackboard.ScenarioType.DIRT:
                 type = typeof(VehicleSpecs.CarSpecs);
                 break;
-            case 2:
+            case Blackboard.ScenarioType.WATER:
                 type = typeof(VehicleSpecs.BoatSpecs);
                 break;
             default:
